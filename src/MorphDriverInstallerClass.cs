@@ -80,9 +80,9 @@ namespace ZalriDor.MorphInstallClass
 				
 				string assemblyPath = Context.Parameters["assemblypath"];
 				
-				// LastIndexOf returns -1 when the path has no backslash, so Substring throws; a
-				// null path throws here too, and either way the outer catch ends the whole setup.
-				string driverDir = assemblyPath.Substring(0,assemblyPath.LastIndexOf(@"\"));
+				// A path with no backslash leaves driverDir empty for the fallback below; a null
+				// path throws here, and the outer catch ends the whole setup.
+				string driverDir = assemblyPath.Substring(0,Math.Max(0, assemblyPath.LastIndexOf(@"\")));
 				if (driverDir.Length == 0)
 				{
 					// Just in case the assemblypath is empty
