@@ -120,6 +120,7 @@ namespace ZalriDor.MorphInstallClass
 								installCnt++;
 							}
 							insStateKey.SetValue("AudioDriverRefCnt", installCnt);
+							insStateKey.Close();
 						}
 					}
 				}
@@ -162,6 +163,7 @@ namespace ZalriDor.MorphInstallClass
 							soundmapper.SetValue("ConsoleVoiceComRecord", "ZalriDor Audio Driver");
 							soundmapper.SetValue("PreferredOnly", 0);
 							soundmapper.SetValue("SetupPreferredAudioDevicesCount", 0);
+							soundmapper.Close();
 						}
 					}
 				}
@@ -237,6 +239,8 @@ namespace ZalriDor.MorphInstallClass
 				// added above, and Install returns normally, so the installer does not roll back.
 				Trace.WriteLine("Exception: " + exc.ToString());
 			}
+			Debug.Listeners.Remove(myTraceListener);
+			myTraceListener.Dispose();
 		}
 
 
